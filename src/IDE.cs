@@ -10,10 +10,10 @@ namespace 服务器IP更新工具
     class IDE
     {
         #region kernel32
-        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true)]
+        [DllImport("kernel32", CharSet = CharSet.Unicode)]
         static extern IntPtr CreateFile(string name, uint access, uint share, IntPtr security, uint mode, uint flags, IntPtr template);
 
-        [DllImport("kernel32", SetLastError = true)]
+        [DllImport("kernel32")]
         static extern bool DeviceIoControl(IntPtr handle, uint code, byte[] inBuffer, int inSize, byte[] outBuffer, int outSize, out int returned, IntPtr overlapped);
 
         [DllImport("kernel32")]

@@ -52,7 +52,6 @@ namespace 服务器IP更新工具
             SystemTools.conis = null;
             SystemTools.ConnectionString = "Data Source=127.0.0.1,1;User ID=sa;Password=x;Connect Timeout=3";
             Assert.False(new db_class("select 1").ok);
-            SystemTools.conis = null;
         }
     }
 }
