@@ -29,9 +29,12 @@ namespace 服务器IP更新工具
             {
                 Uri uri = new Uri(strUrl);
                 WebRequest webreq = WebRequest.Create(uri);
-                Stream s = webreq.GetResponse().GetResponseStream();
-                StreamReader sr = new StreamReader(s, System.Text.Encoding.Default);
-                String all = sr.ReadToEnd(); //读取网站的数据
+                String all;
+                using (WebResponse res = webreq.GetResponse())
+                using (StreamReader sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.Default))
+                {
+                    all = sr.ReadToEnd(); //读取网站的数据
+                }
                 string p = @"([0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3})";
                 string x = Regex.Match(all, p).Groups[1].Value;
 

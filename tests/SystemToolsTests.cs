@@ -16,7 +16,7 @@ namespace 服务器IP更新工具
             listener.Start();
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < 3; i++)
                 {
                     HttpListenerContext c = listener.GetContext();
                     byte[] body = Encoding.UTF8.GetBytes(c.Request.Url.AbsolutePath == "/ip" ? "<p>本机IP：203.0.113.7 , 198.51.100.1</p>" : "<p>没有地址</p>");
@@ -26,6 +26,7 @@ namespace 服务器IP更新工具
                 }
                 listener.Close();
             });
+            Assert.Equal("203.0.113.7", SystemTools.GetIP("http://127.0.0.1:18080/ip"));
             Assert.Equal("203.0.113.7", SystemTools.GetIP("http://127.0.0.1:18080/ip"));
             Assert.Equal("", SystemTools.GetIP("http://127.0.0.1:18080/none"));
             Assert.Equal("错误", SystemTools.GetIP("http://127.0.0.1:1/"));
