@@ -36,9 +36,7 @@ namespace 服务器IP更新工具
                     all = sr.ReadToEnd(); //读取网站的数据
                 }
                 string p = @"([0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3})";
-                string x = Regex.Match(all, p).Groups[1].Value;
-
-                return x;
+                return Regex.Match(all, p).Groups[1].Value;
             }
             catch
             {

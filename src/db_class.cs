@@ -64,8 +64,7 @@ namespace 服务器IP更新工具
                 da.SelectCommand = cmd;
                 DataSet ds = new DataSet();
                 da.Fill(ds, "tb");
-                DataView dv = new DataView(ds.Tables["tb"]);
-                return dv;
+                return new DataView(ds.Tables["tb"]);
             }
             catch (System.Exception)
             {
