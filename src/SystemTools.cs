@@ -93,7 +93,7 @@ namespace 服务器IP更新工具
             {
               
                 c[i] = (byte)(c[i] ^ mm[i]);
-                int a=Convert.ToInt16(c[i])%10;
+                int a=c[i]%10;
                 result += a.ToString();
             }
 
